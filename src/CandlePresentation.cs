@@ -64,9 +64,9 @@ public sealed class CandlePresentation : MonoBehaviour
     }
     private void RefreshSettings()
     {
-        B("VolumeButton").GetComponentInChildren<TMP_Text>().text = "ЗВУК: " + Mathf.RoundToInt(AudioListener.volume * 100) + "%";
-        B("FullscreenButton").GetComponentInChildren<TMP_Text>().text = Screen.fullScreen ? "ЭКРАН: ПОЛНЫЙ" : "ЭКРАН: ОКНО";
-        B("MotionButton").GetComponentInChildren<TMP_Text>().text = ReducedMotion ? "АНИМАЦИЯ: МЕНЬШЕ" : "АНИМАЦИЯ: ПОЛНАЯ";
+        B("VolumeButton").GetComponentInChildren<TMP_Text>(true).text = "ЗВУК: " + Mathf.RoundToInt(AudioListener.volume * 100) + "%";
+        B("FullscreenButton").GetComponentInChildren<TMP_Text>(true).text = Screen.fullScreen ? "ЭКРАН: ПОЛНЫЙ" : "ЭКРАН: ОКНО";
+        B("MotionButton").GetComponentInChildren<TMP_Text>(true).text = ReducedMotion ? "АНИМАЦИЯ: МЕНЬШЕ" : "АНИМАЦИЯ: ПОЛНАЯ";
     }
     private void StateChanged(GameState state)
     {
