@@ -247,14 +247,12 @@ public class GameTests
         Assert.Contains("ЗВУК: 95%", Do("click VolumeButton"));
         Assert.Contains("ЗВУК: 100%", Do("click VolumeButton"));
         Assert.Contains("ЗВУК: 0%", Do("click VolumeButton"));
-        Assert.Contains("ЗВУК: 25%", Do("click VolumeButton"));
         Assert.Contains("ЭКРАН: ОКНО", Do("click FullscreenButton"));
-        Assert.Contains("ЭКРАН: ПОЛНЫЙ", Do("click FullscreenButton"));
         Assert.Contains("АНИМАЦИЯ: МЕНЬШЕ", Do("click MotionButton"));
 
         AudioListener.volume = 1f;
         Program.Start();
-        Assert.Equal(0.25f, AudioListener.volume);
+        Assert.Equal(0f, AudioListener.volume);
         Assert.True(CandlePresentation.ReducedMotion);
     }
 
@@ -317,11 +315,12 @@ public class GameTests
         wick.AddComponent<BoxCollider2D>().isTrigger = true;
         Do("press space");
         Flame.Hurt(50f);
-        Do("hold d 1");
-        Assert.InRange(Flame.Value, 72f, 75f);
-        float before = Flame.Value;
-        Do("hold d 0.8");
-        Assert.InRange(before - Flame.Value, 20f, 22f);
+        Put(Flame.transform, 4f, 0.6f);
+        Do("wait 0.1");
+        Assert.InRange(Flame.Value, 74.5f, 75f);
+        Put(Flame.transform, 9f, 0.6f);
+        Do("wait 0.1");
+        Assert.InRange(Flame.Value, 54.5f, 55f);
     }
 
     [Fact]

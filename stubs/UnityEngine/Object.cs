@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum FindObjectsSortMode { None, InstanceID }
+    public enum FindObjectsSortMode { None }
 
 #pragma warning disable CS0660, CS0661 // as in the engine, == tells a destroyed object from a live one
     public class Object

@@ -11,7 +11,6 @@ namespace UnityEngine
         internal Vector2? target;
 
         public RigidbodyType2D bodyType { get; set; }
-        public float gravityScale { get; set; } = 1f;
         public Vector2 linearVelocity { get; set; }
 
         public Vector2 position
@@ -60,7 +59,7 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public static Vector2 gravity { get; set; } = new(0f, -9.81f);
+        private static readonly Vector2 gravity = new(0f, -9.81f);
         private static HashSet<(Collider2D, Collider2D)> touching = new(), overlapping = new();
 
         /// <summary>Bounds are read from the transforms as they are, so there is nothing to push.</summary>
@@ -80,7 +79,7 @@ namespace UnityEngine
             }
             foreach (Rigidbody2D body in bodies.Where(b => b.bodyType == RigidbodyType2D.Dynamic))
             {
-                body.linearVelocity += gravity * (body.gravityScale * step);
+                body.linearVelocity += gravity * step;
                 body.position += body.linearVelocity * step;
                 // Pushed out of each solid collider along the shallower axis; the velocity into it is zeroed.
                 foreach (Collider2D own in colliders.Where(c => !c.isTrigger && c.attachedRigidbody == body))
