@@ -43,7 +43,8 @@ public static class LevelBuilder
         Box("ShadowZone", level, 22f, 1f, 1.5f, 2f, true).AddComponent<HazardZone>();
         Box("ShadowMoth", level, 27f, 1.5f, 0.6f, 0.6f, true).AddComponent<ShadowMoth>();
 
-        // Пропасть между GroundTrial и GroundAltar: подъёмник ходит от её дна к верху алтарной площадки.
+        // Платформа испытания возит через провал за GroundShadow; подъёмник у GroundAltar ходит
+        // из пропасти на верх алтарной площадки.
         GameObject trial = Box("TrialPlatform", level, 31.5f, -0.25f, 3f, 0.5f);
         Engine.Set(trial.AddComponent<TrialPlatform>(), "travel", new Vector2(5f, 0f));
         GameObject lift = Box("LiftPlatform", level, 47f, -0.2f, 2f, 0.4f);

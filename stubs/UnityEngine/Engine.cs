@@ -54,7 +54,7 @@ namespace UnityEngine
             return EndOfFrame();
         }
 
-        private static Behaviour[] Behaviours() => GameObject.Hierarchy(false).SelectMany(g => g.components).OfType<Behaviour>().ToArray();
+        private static Behaviour[] Behaviours() => Object.FindObjectsByType<Behaviour>(FindObjectsSortMode.None);
 
         private static void Send(string message)
         {

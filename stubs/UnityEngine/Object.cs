@@ -27,7 +27,7 @@ namespace UnityEngine
 
         /// <summary>Components on active objects, in hierarchy order.</summary>
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object =>
-            GameObject.Hierarchy(false).SelectMany(g => g.components).OfType<T>().ToArray();
+            GameObject.Hierarchy().SelectMany(g => g.components).OfType<T>().ToArray();
     }
 #pragma warning restore CS0660, CS0661
 
@@ -51,8 +51,8 @@ namespace UnityEngine
         public bool activeSelf => active;
         public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
-        internal static IEnumerable<GameObject> Hierarchy(bool includeInactive) =>
-            roots.ToArray().SelectMany(t => t.gameObject.Tree(includeInactive));
+        /// <summary>The active objects, in hierarchy order.</summary>
+        internal static IEnumerable<GameObject> Hierarchy() => roots.ToArray().SelectMany(t => t.gameObject.Tree(false));
 
         /// <summary>This object and its children, depth first.</summary>
         internal IEnumerable<GameObject> Tree(bool includeInactive) => !includeInactive && !activeInHierarchy
@@ -65,7 +65,7 @@ namespace UnityEngine
             Component component = (Component)Activator.CreateInstance(type, true);
             component.gameObject = this;
             components.Add(component);
-            if (activeInHierarchy) component.Wake();
+            component.Wake();
             return component;
         }
 
@@ -77,7 +77,7 @@ namespace UnityEngine
             foreach (Component c in GetComponentsInChildren<Component>()) c.Wake();
         }
 
-        public static GameObject Find(string name) => Hierarchy(false).FirstOrDefault(g => g.name == name);
+        public static GameObject Find(string name) => Hierarchy().FirstOrDefault(g => g.name == name);
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
         public bool TryGetComponent<T>(out T component) => (component = GetComponent<T>()) is not null;
@@ -91,7 +91,8 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             Tree(includeInactive).SelectMany(g => g.components).OfType<T>().ToArray();
 
-        internal void Send(string message, object argument) {
+        internal void Send(string message, object argument)
+        {
             foreach (Behaviour b in components.OfType<Behaviour>().ToArray()) if (b.Live) b.Send(message, argument);
         }
     }
