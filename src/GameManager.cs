@@ -44,19 +44,22 @@ public sealed class GameManager : MonoBehaviour
         SetState(GameState.Playing);
     }
 
-    // Победа и поражение останавливают время.
     public void Win()
     {
-        if (State != GameState.Playing) return;
-        Time.timeScale = 0f;
-        SetState(GameState.Won);
+        End(GameState.Won);
     }
 
     public void Lose()
     {
+        End(GameState.Lost);
+    }
+
+    // Победа и поражение останавливают время.
+    private void End(GameState state)
+    {
         if (State != GameState.Playing) return;
         Time.timeScale = 0f;
-        SetState(GameState.Lost);
+        SetState(state);
     }
 
     public void Restart()
