@@ -76,7 +76,7 @@ public sealed class CandleWorldArt : MonoBehaviour
         // Without the atlas or a camera nothing is built, and backgrounds stays null so LateUpdate
         // does nothing.
         if (objects == null || cam == null) return;
-        Sprite candle = Slice(objects, 0, 1), wax = Slice(objects, 1, 1), altar = Slice(objects, 0, 0), sanctuary = Slice(objects, 1, 0);
+        Sprite candle = Slice(objects, 0, 1), wax = Slice(objects, 1, 1), carvedStone = Slice(objects, 0, 0), sanctuary = Slice(objects, 1, 0);
         Texture2D halo = new(64, 64, TextureFormat.RGBA32, false);
         Color[] haloPixels = new Color[4096];
         for (int y = 0; y < 64; y++) for (int x = 0; x < 64; x++)
@@ -118,7 +118,7 @@ public sealed class CandleWorldArt : MonoBehaviour
                         // The strip is 0.65 to 1.4 units tall and sits flush with the block's top
                         // edge.
                         float rh = Mathf.Clamp(b.size.y, .65f, 1.4f);
-                        SpriteRenderer ground = Draw("CarvedStone", altar,
+                        SpriteRenderer ground = Draw("CarvedStone", carvedStone,
                             new Vector2(b.min.x + cw * (col + .5f), b.max.y - rh / 2f),
                             new Vector2(cw + .015f, rh), 1, new Color(.78f,.85f,.81f));
                         // Платформы-ловушки двигаются — их «камень» надо ехать с ними вместе.
